@@ -160,7 +160,7 @@ namespace BelneVel.PlugIn
 		/// <param name="parameter">parameter der Message</param>
 		public void WriteLog(System.Enum id,params string[] parameter)
 		{
-			this.krcModel.LogBook.Add( this.CreateLog( id, parameter));
+			krcModel.LogBook.Add( this.CreateLog( id, parameter));
 		}
 
 		/// <summary>

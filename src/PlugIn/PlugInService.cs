@@ -8,7 +8,7 @@
 using System;
 using System.Windows.Forms;
 using BelneVel.KRCModel;
-using BelneVel.KRCModel.LogBook.LogData;
+using BelneVel.KRCModel.LogBook;
 using BelneVel.KRCModel.Commands;
 
 namespace BelneVel.PlugIn
@@ -107,7 +107,7 @@ namespace BelneVel.PlugIn
 
 		}
 
-		LogLevels IPlugIn.LogLevel
+		LogData.LogLevels IPlugIn.LogLevel
 		{
 			get
 			{
@@ -164,7 +164,7 @@ namespace BelneVel.PlugIn
 		#endregion
 
 		#region deprecated stuff
-		private KRCModel.LogBook.LogData.LogLevels logLevel = LogLevels.Errors;
+		private KRCModel.LogBook.LogData.LogLevels logLevel = LogData.LogLevels.Error;
 		#endregion
 
 		
