@@ -28,16 +28,17 @@ namespace PlugInHost
 			form.Text = "PlugInHost";
 			form.ClientSize = new System.Drawing.Size(760, 360);
 			ToolStripStatusLabel status = new ToolStripStatusLabel();
-			string softKeys = "", message = "";
-			model.Commands.BarsChanged += delegate
+			string message = "";
+			EventHandler showStatus = delegate
 			{
-				softKeys = model.Commands.SoftKeyBar == null ? "" : model.Commands.SoftKeyBar.Name;
-				status.Text = "Soft keys: " + softKeys + "   Message: " + message;
+				SoftKeyBar softKeys = model.Commands.SoftKeyBar;
+				status.Text = "Soft keys: " + (softKeys == null ? "" : softKeys.Name) + "   Message: " + message;
 			};
+			model.Commands.BarsChanged += showStatus;
 			model.Messages.MessageAdded += delegate(object sender, EventArgs e)
 			{
 				message = ((MessageData)sender).Text;
-				status.Text = "Soft keys: " + softKeys + "   Message: " + message;
+				showStatus(sender, e);
 			};
 
 			SamplePlugIn plugIn = new SamplePlugIn();
