@@ -319,12 +319,17 @@ namespace BelneVel.KRCModel.Commands
 
 		public void CheckModulProc(object sender, CheckModulProcEventArgs ea)
 		{
-			checkedProcs[ea.Module + "/" + ea.ProcID] = ea.State;
+			checkedProcs[ProcKey(ea.Module, ea.ProcID)] = ea.State;
 		}
 
 		public void EnableModulProc(object sender, EnableModulProcEventArgs ea)
 		{
-			enabledProcs[ea.Module + "/" + ea.ProcID] = ea.State;
+			enabledProcs[ProcKey(ea.Module, ea.ProcID)] = ea.State;
+		}
+
+		private static string ProcKey(string module, short procID)
+		{
+			return module + "/" + procID;
 		}
 
 		/// <summary>
@@ -333,7 +338,7 @@ namespace BelneVel.KRCModel.Commands
 		public bool IsChecked(string module, short procID)
 		{
 			bool state;
-			return checkedProcs.TryGetValue(module + "/" + procID, out state) && state;
+			return checkedProcs.TryGetValue(ProcKey(module, procID), out state) && state;
 		}
 
 		/// <summary>
@@ -342,7 +347,7 @@ namespace BelneVel.KRCModel.Commands
 		public bool IsEnabled(string module, short procID)
 		{
 			bool state;
-			return !enabledProcs.TryGetValue(module + "/" + procID, out state) || state;
+			return !enabledProcs.TryGetValue(ProcKey(module, procID), out state) || state;
 		}
 	}
 }
