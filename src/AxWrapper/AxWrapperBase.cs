@@ -331,9 +331,8 @@ namespace BelneVel.AxWrapper
 
             // Without a control the initialisation is postponed; OnCreateControl or
             // OnParentChanged finishes it later.
-            if(this.GetOcx() == null)
-                connectionPending = true;
-            else
+            connectionPending = true;
+            if(this.GetOcx() != null)
                 OnConnection();
             
             return true;
@@ -383,10 +382,13 @@ namespace BelneVel.AxWrapper
             krcModel.Language.LanguageChanged -= new BelneVel.KRCModel.Language.LanguageChangedEventHandler(OnLanguageChanged);
             krcModel.UserText.ConfigChanged -= new BelneVel.KRCModel.Language.ConfigChangedEventHandler(OnConfigChanged);
             krcModel.UserModeChanged -= new EventHandler(OnUserModeChanged);
+            if (commands != null)
+                krcModel.Commands.RemoveCommandMap(Name);
 
             // The model is cleared before _ExitOCX, so handlers that check krcModel ignore late
             // callbacks during shutdown.
             krcModel = null;
+            connectionPending = false;
 
             if(this.GetOcx() != null && ocxInitialized)
             {

@@ -66,8 +66,7 @@ namespace BelneVel.PlugIn
 			LanguageResources.krcModel = model;
 			PlugIn.MessageHelper.krcModel = model;
 
-			// These handlers are never detached in this class, so the model keeps this control
-			// reachable after Disconnect.
+			// Disconnect detaches these handlers again.
 			krcModel.Language.LanguageChanged += new KRCModel.Language.LanguageChangedEventHandler(this.OnLanguageChanged);
 			krcModel.UserText.ConfigChanged += new KRCModel.Language.ConfigChangedEventHandler(OnConfigChanged);
 
@@ -105,6 +104,13 @@ namespace BelneVel.PlugIn
 		void IPlugIn.Disconnect()
 		{
 			OnDisconnection();
+			if (krcModel == null)
+				return;
+			krcModel.Language.LanguageChanged -= new KRCModel.Language.LanguageChangedEventHandler(this.OnLanguageChanged);
+			krcModel.UserText.ConfigChanged -= new KRCModel.Language.ConfigChangedEventHandler(OnConfigChanged);
+			if (thisPlugIn.Commands != null)
+				krcModel.Commands.RemoveCommandMap(Name);
+			krcModel = null;
 		}
 
 		/// <summary>

@@ -64,6 +64,12 @@ namespace BelneVel.PlugIn
 		void IPlugIn.Disconnect()
 		{
 			OnDisconnection();
+			if (krcModel == null) return;
+			krcModel.Language.LanguageChanged -= new BelneVel.KRCModel.Language.LanguageChangedEventHandler(OnLanguageChanged);
+			krcModel.UserText.ConfigChanged -= new BelneVel.KRCModel.Language.ConfigChangedEventHandler(OnConfigChanged);
+			if (commands != null)
+				krcModel.Commands.RemoveCommandMap(name);
+			krcModel = null;
 		}
 
 		protected virtual void OnDisconnection() { }

@@ -27,7 +27,11 @@ namespace BelneVel.PlugIn
 			IntPtr userInfo,
 			IntPtr extInfo);
 
+		[DllImport("kernel32.dll")]
+		static extern int GetCurrentThreadId();
+
 		#region MinidumpExceptionInfoObject
+		[StructLayout(LayoutKind.Sequential, Pack = 4)]
 		private struct MinidumpExceptionInfo
 		{
 			public int ThreadId;
@@ -55,7 +59,7 @@ namespace BelneVel.PlugIn
 			Process currentProcess = Process.GetCurrentProcess();
 			MinidumpExceptionInfo exepInfo = new MinidumpExceptionInfo();
 
-			exepInfo.ThreadId = Thread.CurrentThread.ManagedThreadId;
+			exepInfo.ThreadId = GetCurrentThreadId();
 			exepInfo.ExceptionPointers = Marshal.GetExceptionPointers();
 
 			// GetExceptionPointers returns zero outside exception handling, so calls from normal

@@ -284,6 +284,11 @@ namespace BelneVel.KRCModel.Commands
 			maps[name] = map;
 		}
 
+		public void RemoveCommandMap(string name)
+		{
+			maps.Remove(name);
+		}
+
 		/// <summary>
 		/// Host side: runs a command through the map registered under the plug-in's name.
 		/// </summary>

@@ -65,6 +65,12 @@ namespace BelneVel.PlugIn.Tests
 			Assert.True(model.Commands.Invoke(probe.Name, new CommandIdentifyer(probe.Name, "go")));
 			Assert.Equal("go", probe.Calls[3]);
 			Assert.False(PlugIn.Connect(new KRCModelStandIn()));
+
+			PlugIn.Disconnect();
+			model.Language.CurrentLanguage = "de";
+			Assert.Equal(4, probe.Calls.Count);
+			Assert.False(model.Commands.Invoke(probe.Name, new CommandIdentifyer(probe.Name, "go")));
+			Assert.True(PlugIn.Connect(new KRCModelStandIn()));
 		}
 
 		[Fact]
