@@ -200,9 +200,9 @@ namespace BelneVel.PlugIn
 			string fileName = sb.ToString();
 			// CodeBase is a URI. The text up to and including the first "///" is removed to leave
 			// a local path; idx > 0 leaves alone a name that starts with "///" or has none.
-			int idx = fileName.ToString().IndexOf("///");
+			int idx = fileName.IndexOf("///");
 			if( idx > 0)
-				fileName = fileName.ToString().Substring( idx + "///".Length);
+				fileName = fileName.Substring( idx + "///".Length);
 			return fileName;
 		}
 
