@@ -18,7 +18,7 @@ namespace BelneVel.PlugIn
 	/// </summary>
 	public class PlugInService: IPlugIn
 	{
-		protected IPlugIn thisPlugIn { get { return (IPlugIn)this; } }
+		protected IPlugIn thisPlugIn { get { return this; } }
 
 		protected IKRCModel krcModel;
 		protected string name;
@@ -81,17 +81,17 @@ namespace BelneVel.PlugIn
 		protected virtual void OnInitialized() { }
 
 		#region help
-		private event HelpEventHandler lm_newHelp;
-		event HelpEventHandler IPlugIn.Help { add { lm_newHelp += value; } remove { lm_newHelp -= value; } }
+		private event HelpEventHandler helpEvent;
+		event HelpEventHandler IPlugIn.Help { add { helpEvent += value; } remove { helpEvent -= value; } }
 		/// <summary>
 		/// Does nothing when no handler is attached.
 		/// </summary>
 		protected void RaiseHelp(string Module, string Key)
 		{
-			if (lm_newHelp != null)
+			if (helpEvent != null)
 			{
 				HelpEventArgs e = new HelpEventArgs(Module, Key);
-				lm_newHelp(this, e);
+				helpEvent(this, e);
 			}
 		}
 		protected virtual void OnShowHelp()
